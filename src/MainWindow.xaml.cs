@@ -269,8 +269,8 @@ public sealed partial class MainWindow : Microsoft.UI.Xaml.Window
     {
         if (_currentRender == null) return;
 
-        var bmp = _currentRender.BitmapImage;
-        if (bmp == null) return;
+        var source = (Microsoft.UI.Xaml.Media.ImageSource?)_currentRender.BitmapImage ?? _currentRender.SvgImageSource;
+        if (source == null) return;
 
         double width;
         double height;
@@ -289,7 +289,7 @@ public sealed partial class MainWindow : Microsoft.UI.Xaml.Window
             MainImage.Width = double.NaN;
             MainImage.Height = double.NaN;
 
-            ImageScrollViewer.HorizontalScrollBarVisibility = _zoomMode == ViewZoomMode.FitWidth
+            ImageScrollViewer.HorizontalScrollBarVisibility = _zoomMode == ViewZoomMode.FitHeight
                 ? Microsoft.UI.Xaml.Controls.ScrollBarVisibility.Auto
                 : Microsoft.UI.Xaml.Controls.ScrollBarVisibility.Disabled;
             ImageScrollViewer.VerticalScrollBarVisibility = _zoomMode == ViewZoomMode.FitWidth
@@ -321,7 +321,7 @@ public sealed partial class MainWindow : Microsoft.UI.Xaml.Window
 
         // The source is set last so the image appears with the new stretch and size already
         // applied.
-        MainImage.Source = bmp;
+        MainImage.Source = source;
     }
 
     private void ZoomCombo_SelectionChanged(object sender, Microsoft.UI.Xaml.Controls.SelectionChangedEventArgs e)

@@ -21,6 +21,8 @@ public enum ViewZoomMode
 public sealed class RenderResult
 {
     public Microsoft.UI.Xaml.Media.Imaging.BitmapImage? BitmapImage { get; init; }
+    /// <summary>Set instead of BitmapImage for an SVG file, which BitmapImage cannot decode.</summary>
+    public Microsoft.UI.Xaml.Media.Imaging.SvgImageSource? SvgImageSource { get; init; }
     public Microsoft.UI.Xaml.Media.Imaging.WriteableBitmap? WriteableBitmap { get; init; }
     /// <summary>
     /// For PDFs these are the 150 DPI render size; for images they are the decoded pixel size.

@@ -134,12 +134,13 @@ public sealed class DocumentRenderer : IDisposable
         // Non-PDF: load image directly
         try
         {
-            // Rendered is false on this path, marking that the bitmap was loaded from the file
+            // Rendered is false on this path, marking that the image was loaded from the file
             // rather than rasterised from a PDF page.
-            var bitmap = new BitmapImage(new Uri(_filepath));
+            var isSvg = Path.GetExtension(_filepath).Equals(".svg", StringComparison.OrdinalIgnoreCase);
             return new RenderResult
             {
-                BitmapImage = bitmap,
+                BitmapImage = isSvg ? null : new BitmapImage(new Uri(_filepath)),
+                SvgImageSource = isSvg ? new SvgImageSource(new Uri(_filepath)) : null,
                 OriginalWidth = _rasterWidth,
                 OriginalHeight = _rasterHeight,
                 TotalPages = 1,
