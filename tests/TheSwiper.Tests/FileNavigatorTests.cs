@@ -87,10 +87,12 @@ public sealed class FileNavigatorTests : IDisposable
     [Fact]
     public void RemoveCurrent_ShowsFollowingFileThenStepsBackThenEmpties()
     {
-        _navigator.SetFile(Path.Combine(MakeFiles("a.png", "b.png", "c.png"), "b.png"));
+        _navigator.SetFile(Path.Combine(MakeFiles("a.png", "b.png", "c.png", "d.png"), "c.png"));
 
         Assert.True(_navigator.RemoveCurrent());
-        Assert.Equal("c.png", CurrentName);
+        Assert.Equal("d.png", CurrentName);
+        Assert.True(_navigator.RemoveCurrent());
+        Assert.Equal("b.png", CurrentName);
         Assert.True(_navigator.RemoveCurrent());
         Assert.Equal("a.png", CurrentName);
         Assert.False(_navigator.RemoveCurrent());
