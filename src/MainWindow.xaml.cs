@@ -174,9 +174,18 @@ public sealed partial class MainWindow : Microsoft.UI.Xaml.Window
         _currentRender = null;
         // The previous renderer is disposed before the next one opens; the image source and render
         // are cleared first so nothing still shows a bitmap from it.
+        var previous = _renderer;
         _renderer?.Dispose();
 
-        _renderer = await DocumentRenderer.OpenAsync(file);
+        var renderer = await DocumentRenderer.OpenAsync(file);
+        // A display call that started during the await has moved to another file or already set
+        // its own renderer, so this one is disposed and dropped.
+        if (file != _navigator.Current || _renderer != previous)
+        {
+            renderer?.Dispose();
+            return;
+        }
+        _renderer = renderer;
         // If the new file cannot be opened, the view stays blank and the title and buttons keep
         // their old state.
         if (_renderer == null) return;
@@ -199,7 +208,11 @@ public sealed partial class MainWindow : Microsoft.UI.Xaml.Window
         MainSplitView.IsPaneOpen = false;
 
         _currentPage = 0;
-        _currentRender = await _renderer.RenderPageAsync(_currentPage);
+        var render = await _renderer.RenderPageAsync(_currentPage);
+        // A display call that started during the render has replaced the renderer, so this page
+        // is not shown over the newer file.
+        if (_renderer != renderer) return;
+        _currentRender = render;
 
         if (_currentRender == null) return;
 
@@ -526,6 +539,7 @@ public sealed partial class MainWindow : Microsoft.UI.Xaml.Window
             };
             stack.Children.Add(image);
             stack.Children.Add(pageLabel);
+            stack.Tag = i;
 
             ThumbnailList.Items.Add(stack);
         }
@@ -540,9 +554,8 @@ public sealed partial class MainWindow : Microsoft.UI.Xaml.Window
     {
         // Clicks are ignored in grid view, where the single-page image is hidden.
         if (_renderer == null || _viewAll) return;
-        // The clicked item's list position is used as the page index, which assumes no page was
-        // skipped.
-        var index = ThumbnailList.Items.IndexOf(e.ClickedItem);
+        // Each thumbnail carries its page index in Tag, as skipped pages shift list positions.
+        var index = e.ClickedItem is Microsoft.UI.Xaml.FrameworkElement { Tag: int page } ? page : -1;
         if (index >= 0 && index < _renderer.PageCount)
         {
             _currentPage = index;
