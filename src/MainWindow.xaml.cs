@@ -285,9 +285,6 @@ public sealed partial class MainWindow : Microsoft.UI.Xaml.Window
         var source = (Microsoft.UI.Xaml.Media.ImageSource?)_currentRender.BitmapImage ?? _currentRender.SvgImageSource;
         if (source == null) return;
 
-        double width;
-        double height;
-
         // The fit modes let Stretch size the image to the viewer, so any fixed size from an
         // earlier zoom is cleared to NaN.
         if (_zoomMode is ViewZoomMode.FitPage or ViewZoomMode.FitWidth or ViewZoomMode.FitHeight)
@@ -321,11 +318,8 @@ public sealed partial class MainWindow : Microsoft.UI.Xaml.Window
                 _ => 1.0
             };
 
-            width = _currentRender.OriginalWidth * scale;
-            height = _currentRender.OriginalHeight * scale;
-
-            MainImage.Width = width;
-            MainImage.Height = height;
+            MainImage.Width = _currentRender.OriginalWidth * scale;
+            MainImage.Height = _currentRender.OriginalHeight * scale;
             MainImage.Stretch = Microsoft.UI.Xaml.Media.Stretch.Fill;
 
             ImageScrollViewer.HorizontalScrollBarVisibility = Microsoft.UI.Xaml.Controls.ScrollBarVisibility.Auto;
