@@ -335,7 +335,7 @@ public sealed partial class MainWindow : Microsoft.UI.Xaml.Window
     {
         // The cases follow the order of ComboBoxItems in the XAML; reordering the items needs this
         // mapping changed too.
-        var tag = ZoomCombo.SelectedIndex switch
+        _zoomMode = ZoomCombo.SelectedIndex switch
         {
             0 => ViewZoomMode.FitPage,
             1 => ViewZoomMode.FitWidth,
@@ -345,7 +345,6 @@ public sealed partial class MainWindow : Microsoft.UI.Xaml.Window
             5 => ViewZoomMode.Fixed200,
             _ => ViewZoomMode.FitPage
         };
-        _zoomMode = tag;
         // This also fires for the initial SelectedIndex set in XAML, when no render exists yet and
         // ApplyZoom returns early.
         ApplyZoom();
